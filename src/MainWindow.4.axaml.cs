@@ -1,0 +1,7 @@
+using Avalonia.Controls;
+
+namespace SolvaDex;
+
+public partial class MainWindow : Window
+{
+}

@@ -15,8 +15,6 @@ namespace SolvaDex;
 
 public partial class MainWindow : Window
 {
-    public MainWindow() => InitializeComponent();
-
     /// <summary>
     /// Every binding here has no explicit source, so values come from the DataContext the card
     /// inherits. Title, Subtitle, IconBg, StatusText, StatusBrush, SelectCommand, ShowSelectButton

@@ -8,7 +8,7 @@ using Avalonia.Threading;
 
 namespace SolvaDex;
 
-public class PinDialog : Window
+public partial class PinDialog : Window
 {
     /// <summary>
     /// Assigned in InitializeComponent, so every constructor must chain to the parameterless one

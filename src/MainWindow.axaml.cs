@@ -2,6 +2,8 @@ using System.Diagnostics.CodeAnalysis;
 using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Markup.Xaml;
+using Avalonia.Controls.Templates;
+using SolvaDex.ViewModels;
 
 namespace SolvaDex;
 
@@ -14,5 +16,8 @@ public partial class MainWindow : Window
     {
         // Must run before any named control from the markup is accessed.
         InitializeComponent();
+        HostsList.ItemTemplate = new FuncDataTemplate<object>((_, _) => BuildCertificateRow());
+        LogsList.ItemTemplate = new FuncDataTemplate<object>((_, _) => (Control)XamlClosure_2.Build_2(null!));
+        Opened += async (_, _) => await ((DataContext as MainWindowViewModel)?.RefreshAsync() ?? Task.CompletedTask);
     }
 }

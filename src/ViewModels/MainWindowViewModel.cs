@@ -8,4 +8,43 @@ namespace SolvaDex.ViewModels;
 
 public partial class MainWindowViewModel : ViewModelBase
 {
+    private const string Backend = "http://127.0.0.1:28765";
+
+    [ObservableProperty] private IReadOnlyList<HostRowViewModel> _hosts = [];
+    [ObservableProperty] private IReadOnlyList<LogRowViewModel> _logs = [];
+    [ObservableProperty] private IReadOnlyList<UserRowViewModel> _users = [];
+    [ObservableProperty] private string _status = "";
+
+    /// Reads the backend's status, hosts, logs and users and rebuilds the three lists; the status
+    /// line gets the first refusal, else the given message.
+    public async Task RefreshAsync(string? message = null)
+    {
+        try
+        {
+            var device = await ApiClient.RequestAsync<DeviceStatus>(Backend + "/api/status");
+            var hosts = await ApiClient.RequestAsync<HostsResp>(Backend + "/api/hosts");
+            var logs = await ApiClient.RequestAsync<LogsResp>(Backend + "/api/logs");
+            var users = await ApiClient.RequestAsync<UsersResp>(Backend + "/api/users");
+            Hosts = (hosts.Hosts ?? []).Select(h => new HostRowViewModel(h, device, this)).ToList();
+            Logs = (logs.Logs ?? []).Select(l => new LogRowViewModel(l)).ToList();
+            Users = (users.Users ?? []).Select(u => new UserRowViewModel(u, this)).ToList();
+            Status = (!hosts.Success ? hosts.Error : !logs.Success ? logs.Error : !users.Success ? users.Error : message) ?? "";
+        }
+        catch (ApiException e)
+        {
+            (Hosts, Logs, Users) = ([], [], []);
+            Status = e.Message;
+        }
+    }
+
+    /// Sends one action to the backend, then refreshes with its message or refusal.
+    public async Task ActAsync(string method, string path, Dictionary<string, object?>? body = null)
+    {
+        try
+        {
+            var reply = await ApiClient.RequestAsync<Simple>(Backend + path, method, body);
+            await RefreshAsync(reply.Success ? reply.Message : reply.Error);
+        }
+        catch (ApiException e) { Status = e.Message; }
+    }
 }

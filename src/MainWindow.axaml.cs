@@ -18,6 +18,11 @@ public partial class MainWindow : Window
         InitializeComponent();
         HostsList.ItemTemplate = new FuncDataTemplate<object>((_, _) => BuildCertificateRow());
         LogsList.ItemTemplate = new FuncDataTemplate<object>((_, _) => (Control)XamlClosure_2.Build_2(null!));
-        Opened += async (_, _) => await ((DataContext as MainWindowViewModel)?.RefreshAsync() ?? Task.CompletedTask);
+        Opened += async (_, _) =>
+        {
+            if (DataContext is MainWindowViewModel vm)
+                await vm.RunAsync(prompt => new PinDialog(prompt).ShowDialog<PinResult?>(this));
+        };
+        Closed += (_, _) => (DataContext as MainWindowViewModel)?.Stop();
     }
 }

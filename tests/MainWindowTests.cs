@@ -70,6 +70,7 @@ public class MainWindowTests
             Texts(Row(window, "UsersList", "Lê Minh Tâm")));
         Assert.Equal(["K", "kiemtoan", "kiemtoan · Công ty CP Bình Minh", "Hoạt động", "user", "Khóa", "🗑"],
             Texts(Row(window, "UsersList", "kiemtoan")));
+        window.Close();
     }
 
     [AvaloniaFact]
@@ -94,6 +95,7 @@ public class MainWindowTests
         Click(window, Row(window, "UsersList", "Lê Minh Tâm"), "🗑");
         await Until(() => Rows(window, "UsersList").Length == 3);
         Assert.DoesNotContain(Rows(window, "UsersList"), r => Texts(r).Contains("Lê Minh Tâm"));
+        window.Close();
     }
 
     [AvaloniaFact]
@@ -108,5 +110,6 @@ public class MainWindowTests
         await Until(() => Status(window) == "Máy chủ ký đang ngoại tuyến: Máy ký Đà Nẵng");
         Assert.Contains("✓ Đang dùng", Texts(Row(window, "HostsList", "Máy ký Hà Nội")));
         Assert.Contains("Chọn", Texts(Row(window, "HostsList", "Máy ký Đà Nẵng")));
+        window.Close();
     }
 }

@@ -14,6 +14,7 @@ public partial class MainWindowViewModel : ViewModelBase
     [ObservableProperty] private IReadOnlyList<LogRowViewModel> _logs = [];
     [ObservableProperty] private IReadOnlyList<UserRowViewModel> _users = [];
     [ObservableProperty] private string _status = "";
+    private bool _open;
 
     /// Reads the backend's status, hosts, logs and users and rebuilds the three lists; the status
     /// line gets the first refusal, else the given message.
@@ -47,4 +48,27 @@ public partial class MainWindowViewModel : ViewModelBase
         }
         catch (ApiException e) { Status = e.Message; }
     }
+
+    /// Refreshes, then while the window is open asks the backend about once a second for a pending
+    /// PIN prompt, has askPin answer it (null counts as cancelled), sends the answer and refreshes.
+    public async Task RunAsync(Func<PendingPrompt, Task<PinResult?>> askPin)
+    {
+        _open = true;
+        await RefreshAsync();
+        while (_open)
+        {
+            await Task.Delay(1000);
+            if (!_open) return;
+            try
+            {
+                var prompt = await ApiClient.RequestAsync<PendingPrompt>(Backend + "/api/pending");
+                if (!prompt.Pending) continue;
+                var answer = await askPin(prompt) ?? new PinResult { Cancelled = true };
+                await ActAsync("POST", $"/api/pending/{prompt.Id}", new() { ["pin"] = answer.Pin, ["cancelled"] = answer.Cancelled });
+            }
+            catch (ApiException e) { Status = e.Message; }
+        }
+    }
+
+    public void Stop() => _open = false;
 }

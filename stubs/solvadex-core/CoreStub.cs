@@ -43,7 +43,7 @@ public static class CoreStub
 
 internal class Backend(JsonObject data)
 {
-    private record Prompt(JsonObject Info, TaskCompletionSource<JsonObject> Answer);
+    private record Prompt(JsonObject Info, JsonObject Request, DateTime Started, TaskCompletionSource<JsonObject> Reply);
 
     private readonly JsonObject _token = data["token"]!.AsObject();
     private readonly JsonArray _users = data["users"]!.AsArray(), _hosts = data["hosts"]!.AsArray(), _logs = data["logs"]!.AsArray();
@@ -88,10 +88,9 @@ internal class Backend(JsonObject data)
         ("POST", ["api", "users", var id, "active"]) => ChangeUser(id, u => u["isActive"] = (bool)body!["isActive"]!, "Đã cập nhật trạng thái"),
         ("POST", ["api", "users", var id, "role"]) => ChangeUser(id, u => u["role"] = Str(body, "role"), "Đã đổi vai trò"),
         ("DELETE", ["api", "users", var id]) => ChangeUser(id, u => _users.Remove(u), "Đã xóa người dùng"),
-        ("GET", ["api", "pending"]) => _prompts.FirstOrDefault(p => !p.Answer.Task.IsCompleted)?.Info.DeepClone().AsObject()
-                                       ?? new() { ["pending"] = false },
-        ("POST", ["api", "pending", var id]) => _prompts.FirstOrDefault(p => Str(p.Info, "id") == id)?.Answer.TrySetResult(body!) == true
-            ? Ok("Đã nhận") : Fail("Không có yêu cầu ký này hoặc đã trả lời"),
+        ("GET", ["api", "pending"]) => _prompts.FirstOrDefault()?.Info.DeepClone().AsObject() ?? new() { ["pending"] = false },
+        ("POST", ["api", "pending", var id]) => _prompts.FirstOrDefault(p => Str(p.Info, "id") == id) is { } prompt
+            ? Answer(prompt, body!) : Fail("Không có yêu cầu ký này hoặc đã trả lời"),
         _ => Fail("Không có lệnh này"),
     };
 
@@ -123,8 +122,7 @@ internal class Backend(JsonObject data)
 
     private async Task<JsonObject> Sign(JsonObject request)
     {
-        var started = DateTime.Now;
-        var prompt = new Prompt(new JsonObject(), new(TaskCreationOptions.RunContinuationsAsynchronously));
+        var prompt = new Prompt(new JsonObject(), request, DateTime.Now, new(TaskCreationOptions.RunContinuationsAsynchronously));
         lock (this)
         {
             prompt.Info["pending"] = true;
@@ -133,28 +131,32 @@ internal class Backend(JsonObject data)
             prompt.Info["signMode"] = _signMode;
             _prompts.Add(prompt);
         }
-        var answered = await Task.WhenAny(prompt.Answer.Task, Task.Delay(TimeSpan.FromSeconds(120))) == prompt.Answer.Task;
-        lock (this)
+        if (await Task.WhenAny(prompt.Reply.Task, Task.Delay(TimeSpan.FromSeconds(120))) != prompt.Reply.Task)
+            lock (this) if (_prompts.Contains(prompt)) Answer(prompt, null);
+        return await prompt.Reply.Task;
+    }
+
+    /// Ends a prompt with the app's PinResult (null: no answer in time), logs it and replies to /api/sign.
+    private JsonObject Answer(Prompt prompt, JsonObject? answer)
+    {
+        _prompts.Remove(prompt);
+        var cancelled = answer?["cancelled"]?.GetValue<bool>() == true;
+        var error = answer == null ? "Hết thời gian chờ nhập PIN" : cancelled ? "Người dùng hủy" : Str(answer, "pin") != Str(data, "pin") ? "Sai mã PIN" : null;
+        var bytes = Encoding.UTF8.GetBytes(Str(prompt.Request, "data") ?? "");
+        var invoice = Str(prompt.Request, "invoiceId");
+        _logs.Insert(0, new JsonObject
         {
-            _prompts.Remove(prompt);
-            var answer = answered ? prompt.Answer.Task.Result : null;
-            var cancelled = answer?["cancelled"]?.GetValue<bool>() == true;
-            var error = !answered ? "Hết thời gian chờ nhập PIN" : cancelled ? "Người dùng hủy" : Str(answer, "pin") != Str(data, "pin") ? "Sai mã PIN" : null;
-            var bytes = Encoding.UTF8.GetBytes(Str(request, "data") ?? "");
-            var invoice = Str(request, "invoiceId");
-            _logs.Insert(0, new JsonObject
-            {
-                ["id"] = _logs.Select(l => (int?)l?["id"] ?? 0).DefaultIfEmpty(0).Max() + 1,
-                ["status"] = error == null ? "success" : cancelled ? "cancelled" : "failed",
-                ["operation"] = string.IsNullOrEmpty(invoice) ? "Ký số" : invoice,
-                ["signedAt"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),
-                ["hashHex"] = error == null ? Convert.ToHexStringLower(SHA256.HashData(bytes)) : null,
-                ["durationMs"] = (int)(DateTime.Now - started).TotalMilliseconds,
-                ["errorMsg"] = error,
-            });
-            if (error != null) return Fail(error);
-            var signature = HMACSHA256.HashData(Encoding.UTF8.GetBytes(Str(_token, "certSerial") ?? ""), bytes);
-            return new() { ["success"] = true, ["fileName"] = invoice + ".sig", ["signedData"] = Convert.ToBase64String(signature), ["message"] = "Ký số thành công" };
-        }
+            ["id"] = _logs.Select(l => (int?)l?["id"] ?? 0).DefaultIfEmpty(0).Max() + 1,
+            ["status"] = error == null ? "success" : cancelled ? "cancelled" : "failed",
+            ["operation"] = string.IsNullOrEmpty(invoice) ? "Ký số" : invoice,
+            ["signedAt"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),
+            ["hashHex"] = error == null ? Convert.ToHexStringLower(SHA256.HashData(bytes)) : null,
+            ["durationMs"] = (int)(DateTime.Now - prompt.Started).TotalMilliseconds,
+            ["errorMsg"] = error,
+        });
+        var signature = HMACSHA256.HashData(Encoding.UTF8.GetBytes(Str(_token, "certSerial") ?? ""), bytes);
+        prompt.Reply.SetResult(error != null ? Fail(error)
+            : new() { ["success"] = true, ["fileName"] = invoice + ".sig", ["signedData"] = Convert.ToBase64String(signature), ["message"] = "Ký số thành công" });
+        return Ok("Đã nhận");
     }
 }

@@ -1,7 +1,0 @@
-using Avalonia.Controls;
-
-namespace SolvaDex;
-
-public partial class MainWindow : Window
-{
-}

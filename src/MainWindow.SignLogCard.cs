@@ -9,14 +9,14 @@ namespace SolvaDex;
 
 public partial class MainWindow : Window
 {
-    private partial class XamlClosure_2
+    private partial class SignLogCard
     {
         /// <summary>
         /// Builds a new card on each call. Every binding below is resolved by property name at
         /// runtime against the card's DataContext, so renaming a source property breaks the card
         /// silently instead of failing at compile time.
         /// </summary>
-        public static object Build_2(IServiceProvider p)
+        public static object Build(IServiceProvider p)
         {
             Border card = new Border
             {

@@ -17,7 +17,7 @@ public partial class MainWindow : Window
         // Must run before any named control from the markup is accessed.
         InitializeComponent();
         HostsList.ItemTemplate = new FuncDataTemplate<object>((_, _) => BuildCertificateRow());
-        LogsList.ItemTemplate = new FuncDataTemplate<object>((_, _) => (Control)XamlClosure_2.Build_2(null!));
+        LogsList.ItemTemplate = new FuncDataTemplate<object>((_, _) => (Control)SignLogCard.Build(null!));
         Opened += async (_, _) =>
         {
             if (DataContext is MainWindowViewModel vm)

@@ -2,7 +2,7 @@ using Avalonia.Media;
 
 namespace SolvaDex.ViewModels;
 
-/// A sign log, as MainWindow.XamlClosure_2.Build_2 shows it.
+/// A sign log, as MainWindow.SignLogCard.Build shows it.
 public class LogRowViewModel(SignLog log) : ViewModelBase
 {
     public string? OpName => log.Operation;

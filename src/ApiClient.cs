@@ -34,7 +34,7 @@ namespace SolvaDex
             }
             // This per-call token, default 12 seconds, is what normally ends a request; the shared
             // client's 60-second limit only applies when a longer timeoutSec is passed.
-            using var cts = new System.Threading.CancellationTokenSource(TimeSpan.FromSeconds(timeoutSec));
+            using var cts = new CancellationTokenSource(TimeSpan.FromSeconds(timeoutSec));
             HttpResponseMessage res;
             try { res = await Http.SendAsync(req, cts.Token); }
             catch (Exception e) { throw new ApiException(e is TaskCanceledException ? "Hết thời gian chờ máy chủ" : e.Message); }

@@ -25,7 +25,7 @@ public static class BackendLauncher {
             StartTortaviaBackend();   // runs the backend in this same process
             // Polls up to 30 times with 500 ms sleeps, so the limit is 15 s of sleep. The logged
             // time counts only sleeps, not connect waits: success on i = 3 logs "1500ms".
-            for (int i = 0; i < 30; i++) { if (IsPortOpen(28765)) { Log($"backend UP after {(i*500)}ms"); return; } Thread.Sleep(500); }
+            for (int i = 0; i < 30; i++) { if (IsPortOpen(28765)) { Log($"backend UP after {i * 500}ms"); return; } Thread.Sleep(500); }
             Log("backend did NOT open 28765 within 15s");
         } catch (DllNotFoundException) {
             Log("solvadex-core.dll NOT FOUND next to SolvaDex.exe");

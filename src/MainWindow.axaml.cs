@@ -1,7 +1,5 @@
-using System.Diagnostics.CodeAnalysis;
 using Avalonia;
 using Avalonia.Controls;
-using Avalonia.Markup.Xaml;
 using Avalonia.Controls.Templates;
 using SolvaDex.ViewModels;
 

@@ -1,7 +1,5 @@
-using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Input;
-using Avalonia.Interactivity;
 using Avalonia.Markup.Xaml;
 using Avalonia.Media;
 using Avalonia.Threading;
@@ -20,7 +18,7 @@ public partial class PinDialog : Window
         InitializeComponent();
     }
 
-    // ✅ Constructor nhận PendingPrompt — hiển thị thông tin hóa đơn/tờ khai
+    // Constructor nhận PendingPrompt — hiển thị thông tin hóa đơn/tờ khai
     public PinDialog(PendingPrompt p) : this()
     {
         // Any SignMode other than "online" (case ignored), including null, is shown as the local
@@ -52,10 +50,10 @@ public partial class PinDialog : Window
         Opened += (_, _) =>
         {
             Activate();
-            Avalonia.Threading.Dispatcher.UIThread.Post(() =>
+            Dispatcher.UIThread.Post(() =>
             {
                 _pinBox.Focus();
-            }, Avalonia.Threading.DispatcherPriority.Input);
+            }, DispatcherPriority.Input);
         };
 
         KeyDown += OnKeyDown;
